@@ -1,0 +1,362 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using AlnoZa.AppFxApi;
+using AlnoZa.Controls;
+using AlnoZa.DialogForms;
+using AlnoZa.Presets;
+using AlnoZa.Resources;
+using AlnoZa.Utils;
+using Host.Loading;
+using TAIUSRZIyHNo1VvkGM;
+
+namespace AlnoZa.DownloaderYT2DvdAppExt
+{
+	public class AppExtender : YTConverterAppExt.AppExtender
+	{
+		private IList<string> sourceFiles;
+
+		private List<Control> controls;
+
+		private Dl2View dl2View;
+
+		private Button btnExportSettings;
+
+		private Label lblExtra;
+
+		private Label lblPreset;
+
+		private Label lblOccupiedSpace;
+
+		private Label lblSize;
+
+		private Label lblDvd;
+
+		private Label lblDvdDl;
+
+		private DiscSizeBar discSizeBar;
+
+		private ExportWorker exportWorker;
+
+		private bool burnerCancelled;
+
+		public AppExtender()
+		{
+			controls = new List<Control>();
+		}
+
+		public override void Init(ILogWriter log, Form mainForm, ILocalizedFormList locMgr, IPropsCache propsCacheAndProvider, IPropMan propman, string regKey)
+		{
+			base.Init(log, mainForm, locMgr, propsCacheAndProvider, propman, regKey);
+			((IPropsSaveToHelper)provider).AddStorableValue(Defs.PN.BURNER_INDEX.ToString(), 0);
+			WireEventsToFormControls();
+		}
+
+		public override object DoAction(string action, Form form, object obj1, object obj2)
+		{
+			return DoAction(Helper<Defs.ACT>.StringToEnum(action), form, obj1, obj2);
+		}
+
+		public override object DoAction(Defs.ACT action, Form form, object obj1, object obj2)
+		{
+			if (Log.IsInfoEnabled)
+			{
+				Log.Info("action " + action + " is processing");
+			}
+			try
+			{
+				switch (action)
+				{
+				case Defs.ACT.SET_PRESETS:
+					presets = (obj1 as PresetCollection);
+					ModifyForm();
+					break;
+				case Defs.ACT.MAIN_FORM_LOADED:
+					btnExportSettings.Text = CommonData.CreateDVD;
+					lblOccupiedSpace.Text = CommonData.OccupiedSpace;
+					MoveControls();
+					break;
+				case Defs.ACT.EXPORT_BUTTON_CLICK:
+					ShowBurnerSettings();
+					break;
+				case Defs.ACT.PASTE_DATA:
+					OnPaste(obj1 as IList<string>, obj2 as Preset);
+					break;
+				case Defs.ACT.CONVERSION_SET_SIZE:
+					cmbCategory.Enabled = cmbPreset.Enabled;
+					// obj1 must be a boxed float; any other type throws, and the catch below logs
+					// the error.
+					UpdateSizeDisplay((float)obj1);
+					break;
+				}
+			}
+			catch (Exception ex)
+			{
+				Log.Error(NativeLoader.DecryptString(52) + ex.Message);
+			}
+			return null;
+		}
+
+		private FormProgress CreateProgressForm()
+		{
+			FormProgress n = new FormProgress(OnStopProgress, parentMainForm);
+			n.ShowProgressInCaption = true;
+			n.Icon = parentMainForm.Icon;
+			n.DisplayMode = ProgressDisplayMode.TextAndProgressBar;
+			exportWorker.SetIProgress(n);
+			return n;
+		}
+
+		private void OnStopProgress()
+		{
+			exportWorker.Cancel();
+		}
+
+		protected override void ModifyForm()
+		{
+			// Runs only once; without this guard, every SET_PRESETS would add a second bar and a
+			// second set of labels.
+			if (!firstTimeModifyFormCall)
+			{
+				return;
+			}
+			base.ModifyForm();
+			MoveControls();
+			firstTimeModifyFormCall = false;
+			discSizeBar = new DiscSizeBar(false);
+			parentMainForm.Controls.Add(discSizeBar);
+			discSizeBar.Location = new Point(btnPaste.Left, btnPaste.Top - 25 - discSizeBar.Height);
+			DiscSizeBar n = discSizeBar;
+			n.Width = n.Width + 10;
+			discSizeBar.Anchor = AnchorStyles.Bottom;
+			lblOccupiedSpace = new System.Windows.Forms.Label();
+			lblOccupiedSpace.Text = CommonData.OccupiedSpace;
+			// The later labels are placed relative to this label, so it must exist and be
+			// positioned before them.
+			lblOccupiedSpace.Location = new Point(btnPaste.Left - 3, discSizeBar.Top - lblOccupiedSpace.Height + 3);
+			lblOccupiedSpace.Anchor = AnchorStyles.Bottom;
+			lblOccupiedSpace.AutoSize = true;
+			parentMainForm.Controls.Add(lblOccupiedSpace);
+			lblSize = new System.Windows.Forms.Label();
+			UpdateSizeLabel(0f);
+			lblSize.Anchor = AnchorStyles.Bottom;
+			parentMainForm.Controls.Add(lblSize);
+			lblDvd = new System.Windows.Forms.Label();
+			lblDvd.Text = CommonData.Dvd;
+			lblDvd.Location = new Point(lblOccupiedSpace.Left + lblOccupiedSpace.Width + 235, lblOccupiedSpace.Top);
+			lblDvd.Anchor = AnchorStyles.Bottom;
+			parentMainForm.Controls.Add(lblDvd);
+			lblDvdDl = new System.Windows.Forms.Label();
+			lblDvdDl.Text = CommonData.DvdDl;
+			lblDvdDl.Location = new Point(lblDvd.Left + lblDvd.Width + 235, lblOccupiedSpace.Top);
+			lblDvdDl.Anchor = AnchorStyles.Bottom;
+			parentMainForm.Controls.Add(lblDvdDl);
+			// Called last because it needs both discSizeBar and lblSize.
+			UpdateSizeDisplay(0f);
+		}
+
+		private void WireEventsToFormControls()
+		{
+			// Controls are looked up by name, and a name that is not found gives null.
+			btnExportSettings = (parentMainForm.Controls["btnExportSettings"] as Button);
+			dl2View = (parentMainForm.Controls["dl2View"] as Dl2View);
+			lblPreset = (parentMainForm.Controls["lblPreset"] as System.Windows.Forms.Label);
+		}
+
+		private void MoveControls()
+		{
+			// Each call shrinks dl2View by 65 pixels and raises lblPreset by 65 pixels, so
+			// repeated calls move them again.
+			if (controls != null)
+			{
+				Dl2View view = dl2View;
+				view.Height -= 65;
+				System.Windows.Forms.Label obj = lblPreset;
+				obj.Top -= 65;
+			}
+		}
+
+		public object Get(string name)
+		{
+			return null;
+		}
+
+		public object Get(Defs.PN name)
+		{
+			if (name == Defs.PN.ICM_OBJECT)
+			{
+				return burnerCancelled;
+			}
+			if (name == Defs.PN.CONVERSION_DONE)
+			{
+				// Valid only after OnPaste has created exportWorker.
+				return exportWorker.sIVA4Ghhw();
+			}
+			return null;
+		}
+
+		public void UpdateSizeDisplay(float sizeInKb)
+		{
+			discSizeBar.Value = sizeInKb;
+			UpdateSizeLabel(sizeInKb);
+		}
+
+		private void UpdateSizeLabel(float sizeInKb)
+		{
+			// Converts KB to GB: 4,718,592 KB becomes 4.5.
+			lblSize.Text = string.Format(NativeLoader.DecryptString(200), sizeInKb / 1024f / 1024f);
+			lblSize.Location = new Point(lblOccupiedSpace.Left + lblOccupiedSpace.Width + 5, lblOccupiedSpace.Top);
+		}
+
+		private void ShowBurnerSettings()
+		{
+			LaunchBurnerForm form = new LaunchBurnerForm();
+			form.Index = provider.GetInt(Defs.PN.BURNER_INDEX.ToString());
+			// Any result other than Cancel counts as acceptance and saves the chosen burner.
+			if (form.ShowDialog() != DialogResult.Cancel)
+			{
+				burnerCancelled = false;
+				provider.Set(Defs.PN.BURNER_INDEX.ToString(), form.Index);
+				return;
+			}
+			burnerCancelled = true;
+		}
+
+		private void OnPaste(IList<string> files, Preset n)
+		{
+			if (files == null || files.Count == 0)
+			{
+				MessageBoxEx.Show(parentMainForm, NativeLoader.DecryptString(222));
+				return;
+			}
+			if (n == null)
+			{
+				MessageBoxEx.Show(parentMainForm, NativeLoader.DecryptString(290));
+				return;
+			}
+			if (Log.IsDebugEnabled)
+			{
+				Log.Debug(NativeLoader.DecryptString(358));
+			}
+			string @string = GenerateDvdFilesPath();
+			try
+			{
+				if (!Directory.Exists(@string))
+				{
+					Directory.CreateDirectory(@string);
+				}
+			}
+			catch (Exception ex)
+			{
+				Log.Debug(NativeLoader.DecryptString(392) + @string + NativeLoader.DecryptString(452));
+				Log.Debug(ex.Message);
+				@string = provider.GetString(Defs.PN.OUTPUT_FOLDER.ToString());
+				Log.Debug(NativeLoader.DecryptString(458) + @string);
+			}
+			exportWorker = new ExportWorker();
+			exportWorker.Complete += new EventHandler<RunWorkerCompletedEventArgs>(OnWorkerComplete);
+			// Must come after the worker is created, because CreateProgressForm passes the
+			// progress form to exportWorker.
+			FormProgress formProgress = CreateProgressForm();
+			exportWorker.K8b9QXN8w(@string);
+			exportWorker.mfJXtOjEq(provider.GetInt(Defs.PN.BURNER_INDEX.ToString()));
+			exportWorker.MtYqH2cU1(provider.GetBool(Defs.PN.CONVERSION_DONE.ToString()));
+			exportWorker.PJfyoBKrv(provider.GetBool(Defs.PN.USE_PAL.ToString()));
+			// Stored before the export starts so that OnWorkerComplete can delete these files.
+			sourceFiles = files;
+			exportWorker.ujJ82EJEB(files, n);
+			formProgress.ShowProgressForm(@string, false);
+		}
+
+		private void OnWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
+		{
+			if (provider.GetBool(Defs.PN.KEEP_SOURCE_FILES.ToString()))
+			{
+				return;
+			}
+			foreach (string current in sourceFiles)
+			{
+				if (File.Exists(current))
+				{
+					// A file that cannot be deleted is skipped, and the remaining files are still
+					// processed.
+					try
+					{
+						File.Delete(current);
+					}
+					catch (Exception)
+					{
+					}
+				}
+			}
+		}
+
+		private string GenerateDvdFilesPath()
+		{
+			string text = provider.GetString(Defs.PN.OUTPUT_FOLDER.ToString());
+			// Drop a trailing backslash so GetDirectoryName returns the parent folder rather than
+			// the output folder itself.
+			if (text.EndsWith("\\"))
+			{
+				text = text.Substring(0, text.Length - 1);
+			}
+			string parent = Path.GetDirectoryName(text);
+			string text2 = currentDateTimeAsString();
+			if (!string.IsNullOrEmpty(parent))
+			{
+				string lastPart = text.Substring(parent.Length);
+				Regex regex = new Regex(BuildDateTimePattern());
+				// When the last folder already looks like a time stamp, step up to its parent so
+				// repeated exports don't nest stamped folders inside each other.
+				if (regex.IsMatch(lastPart))
+				{
+					text = parent;
+				}
+			}
+			if (!text.EndsWith(NativeLoader.DecryptString(536)))
+			{
+				text = text + NativeLoader.DecryptString(542);
+			}
+			string text3 = text + NativeLoader.DecryptString(548) + text2 + NativeLoader.DecryptString(560);
+			if (!Directory.Exists(text3))
+			{
+				Directory.CreateDirectory(text3);
+			}
+			return text3;
+		}
+
+		private string currentDateTimeAsString()
+		{
+			DateTime now = DateTime.Now;
+			string str = now.ToShortDateString();
+			string text = now.ToLongTimeString();
+			// Characters that are not allowed in a folder name become '_'; a time of 10:05:07 AM
+			// becomes 10_05_07_AM.
+			char[] array = " /\\|*?:".ToCharArray();
+			foreach (char oldChar in array)
+			{
+				str = str.Replace(oldChar, '_');
+				text = text.Replace(oldChar, '_');
+			}
+			return string.Format("{0}_{1}", str, text);
+		}
+
+		private string BuildDateTimePattern()
+		{
+			// The pattern comes from the current stamp, so it follows the same culture date and
+			// time format as the folder names.
+			string stamp = currentDateTimeAsString();
+			// Parentheses become '.' so they match any character in the pattern instead of forming
+			// regex groups.
+			stamp = stamp.Replace('(', '.');
+			stamp = stamp.Replace(')', '.');
+			string pattern = NativeLoader.DecryptString(596);
+			Regex regex = new Regex(pattern);
+			return regex.Replace(stamp, pattern);
+		}
+	}
+}
