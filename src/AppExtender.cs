@@ -12,7 +12,6 @@ using AlnoZa.Presets;
 using AlnoZa.Resources;
 using AlnoZa.Utils;
 using Host.Loading;
-using TAIUSRZIyHNo1VvkGM;
 
 namespace AlnoZa.DownloaderYT2DvdAppExt
 {
@@ -194,7 +193,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			if (name == Defs.PN.CONVERSION_DONE)
 			{
 				// Valid only after OnPaste has created exportWorker.
-				return exportWorker.sIVA4Ghhw();
+				return exportWorker.HideProgressOnComplete;
 			}
 			return null;
 		}
@@ -262,13 +261,13 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			// Must come after the worker is created, because CreateProgressForm passes the
 			// progress form to exportWorker.
 			FormProgress formProgress = CreateProgressForm();
-			exportWorker.K8b9QXN8w(@string);
-			exportWorker.mfJXtOjEq(provider.GetInt(Defs.PN.BURNER_INDEX.ToString()));
-			exportWorker.MtYqH2cU1(provider.GetBool(Defs.PN.CONVERSION_DONE.ToString()));
-			exportWorker.PJfyoBKrv(provider.GetBool(Defs.PN.USE_PAL.ToString()));
+			exportWorker.OutputFolder = @string;
+			exportWorker.AfterCreationMode = provider.GetInt(Defs.PN.BURNER_INDEX.ToString());
+			exportWorker.HideProgressOnComplete = provider.GetBool(Defs.PN.CONVERSION_DONE.ToString());
+			exportWorker.PlaySoundOnFinish = provider.GetBool(Defs.PN.USE_PAL.ToString());
 			// Stored before the export starts so that OnWorkerComplete can delete these files.
 			sourceFiles = files;
-			exportWorker.ujJ82EJEB(files, n);
+			exportWorker.StartCreation(files, n);
 			formProgress.ShowProgressForm(@string, false);
 		}
 

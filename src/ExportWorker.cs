@@ -16,10 +16,11 @@ using AlnoZa.Presets;
 
 using Host.Loading;
 
-using Resources = AlnoZa.Resources.CommonData;
-
 namespace AlnoZa.DownloaderYT2DvdAppExt
 {
+    // Inside the namespace, so that it is found before the namespace AlnoZa.Resources.
+    using Resources = AlnoZa.Resources.CommonData;
+
     partial class ExportWorker : WorkerBase
     {
         //--------------------------------
