@@ -44,7 +44,7 @@ namespace AlnoZa.DialogForms
 
 		private readonly ProgressBar bar = new ProgressBar { Dock = DockStyle.Top };
 
-		private readonly ListView lines = new ListView { Dock = DockStyle.Fill, View = View.List, SmallImageList = new ImageList() };
+		private readonly ListView lines = new ListView { Dock = DockStyle.Fill, View = View.Details, HeaderStyle = ColumnHeaderStyle.None, SmallImageList = new ImageList() };
 
 		private readonly Button button = new Button { Dock = DockStyle.Bottom, Text = "Stop" };
 
@@ -57,6 +57,7 @@ namespace AlnoZa.DialogForms
 			this.stop = stop;
 			this.owner = owner;
 			ClientSize = new Size(420, 220);
+			lines.Columns.Add("", 800);
 			lines.SmallImageList.Images.Add(SystemIcons.Information);
 			lines.SmallImageList.Images.Add(SystemIcons.Error);
 			button.Click += (sender, e) =>
