@@ -300,6 +300,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
             process.StartInfo.FileName = burnerPath;
             process.StartInfo.Arguments = arguments;
             process.Start();
+            process.Dispose();
 
             // The progress window is hidden only after the burner process has been started.
             iprogress.HideAndClear();
