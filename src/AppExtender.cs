@@ -168,14 +168,15 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 		private void MoveControls()
 		{
-			// Each call shrinks dl2View by 65 pixels and raises lblPreset by 65 pixels, so
-			// repeated calls move them again.
+			// The first call shrinks dl2View by 65 pixels and raises lblPreset by 65 pixels;
+			// later calls (SET_PRESETS and MAIN_FORM_LOADED both call it) leave them in place.
 			if (controls != null)
 			{
 				Dl2View view = dl2View;
 				view.Height -= 65;
 				System.Windows.Forms.Label obj = lblPreset;
 				obj.Top -= 65;
+				controls = null;
 			}
 		}
 
@@ -273,7 +274,8 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 		private void OnWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
 		{
-			if (provider.GetBool(Defs.PN.KEEP_SOURCE_FILES.ToString()))
+			// The sources go only after a DVD was made; e.Result is the worker's succeeded.
+			if (provider.GetBool(Defs.PN.KEEP_SOURCE_FILES.ToString()) || e.Error != null || !(bool)e.Result)
 			{
 				return;
 			}

@@ -154,6 +154,8 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
             }
 
             BuildDvd();
+
+            e.Result = succeeded;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

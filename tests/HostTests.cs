@@ -71,8 +71,15 @@ namespace Tests
 		{
 			host.Settings.Set(Defs.PN.KEEP_SOURCE_FILES.ToString(), false);
 			host.btnPaste.PerformClick();
-			PumpUntil(() => !host.Files.Any(File.Exists));
+			WaitForResult(host);
 			return Directory.GetDirectories(dir, "out*").Single();
+		}
+
+		// The progress window shows the result, or is hidden, once the worker's completion is handled.
+		private static void WaitForResult(HostForm host)
+		{
+			FormProgress progress = (FormProgress)host.OwnedForms.Single();
+			PumpUntil(() => !progress.Visible || progress.DisplayMode == ProgressDisplayMode.modeProgressClosedCloseButton);
 		}
 
 		// Acts on the next modal window from the UI thread, as soon as it is open.
@@ -108,17 +115,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void InitRegistersBurnerIndexAndMainFormLoadedMovesControlsEachCall()
+		public void InitRegistersBurnerIndexAndControlsMoveOnceAfterSetPresetsAndMainFormLoaded()
 		{
 			HostForm host = NewHost();
 			Assert.Equal("0", host.Settings.GetString(Defs.PN.BURNER_INDEX.ToString()));
 			Assert.Equal(CommonData.CreateDVD, host.btnExportSettings.Text);
 			Control view = host.Controls["dl2View"], label = host.Controls["lblPreset"];
-			int height = view.Height, top = label.Top;
-			host.Extender.DoAction(Defs.ACT.MAIN_FORM_LOADED, host, null, null);
-			Assert.Equal(new[] { height - 65, top - 65 }, new[] { view.Height, label.Top });
+			// The example's dl2View is 400 high and its lblPreset at 405.
+			Assert.Equal(new[] { 400 - 65, 405 - 65 }, new[] { view.Height, label.Top });
+			host.btnExportSettings.Text = "";
 			host.Extender.DoAction("MAIN_FORM_LOADED", host, null, null);
-			Assert.Equal(new[] { height - 130, top - 130 }, new[] { view.Height, label.Top });
+			Assert.Equal(CommonData.CreateDVD, host.btnExportSettings.Text);
+			Assert.Equal(new[] { 400 - 65, 405 - 65 }, new[] { view.Height, label.Top });
 		}
 
 		[Fact]
@@ -189,6 +197,7 @@ namespace Tests
 			// Hidden on success when asked to, with no burner to start.
 			Assert.Equal(true, host.Extender.Get(Defs.PN.CONVERSION_DONE));
 			Assert.False(host.OwnedForms.Single().Visible);
+			Assert.DoesNotContain(host.Files, File.Exists);
 		}
 
 		[Fact]
@@ -202,6 +211,8 @@ namespace Tests
 			Assert.Contains("finish sound: Error", log);
 			Assert.Equal(false, host.Extender.Get(Defs.PN.CONVERSION_DONE));
 			Assert.Equal(ProgressDisplayMode.modeProgressClosedCloseButton, ((FormProgress)host.OwnedForms.Single()).DisplayMode);
+			// No DVD, so the sources stay although KEEP_SOURCE_FILES is off.
+			Assert.True(File.Exists(host.Files[0]));
 		}
 
 		[Fact]
@@ -213,7 +224,8 @@ namespace Tests
 			host.Settings.Set(Defs.PN.KEEP_SOURCE_FILES.ToString(), false);
 			host.btnPaste.PerformClick();
 			host.OwnedForms.Single().Controls.OfType<Button>().Single().PerformClick();
-			PumpUntil(() => !File.Exists(host.Files[0]));
+			WaitForResult(host);
+			Assert.True(host.Files.All(File.Exists));
 			string video = Path.Combine(Directory.GetDirectories(dir, "out*").Single(), "VIDEO_TS");
 			Assert.Equal(new[] { "VTS_01_0.BUP", "VTS_01_0.IFO", "VTS_01_1.VOB" }, Directory.GetFiles(video).Select(Path.GetFileName).OrderBy(n => n));
 		}
