@@ -102,12 +102,12 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 		private FormProgress CreateProgressForm()
 		{
-			FormProgress n = new FormProgress(OnStopProgress, parentMainForm);
-			n.ShowProgressInCaption = true;
-			n.Icon = parentMainForm.Icon;
-			n.DisplayMode = ProgressDisplayMode.TextAndProgressBar;
-			exportWorker.SetIProgress(n);
-			return n;
+			FormProgress progressForm = new FormProgress(OnStopProgress, parentMainForm);
+			progressForm.ShowProgressInCaption = true;
+			progressForm.Icon = parentMainForm.Icon;
+			progressForm.DisplayMode = ProgressDisplayMode.TextAndProgressBar;
+			exportWorker.SetIProgress(progressForm);
+			return progressForm;
 		}
 
 		private void OnStopProgress()
@@ -226,14 +226,14 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			burnerCancelled = true;
 		}
 
-		private void OnPaste(IList<string> files, Preset n)
+		private void OnPaste(IList<string> files, Preset preset)
 		{
 			if (files == null || files.Count == 0)
 			{
 				MessageBoxEx.Show(parentMainForm, NativeLoader.DecryptString(222));
 				return;
 			}
-			if (n == null)
+			if (preset == null)
 			{
 				MessageBoxEx.Show(parentMainForm, NativeLoader.DecryptString(290));
 				return;
@@ -242,34 +242,34 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			{
 				Log.Debug(NativeLoader.DecryptString(358));
 			}
-			string @string = GenerateDvdFilesPath();
+			string outputFolder = GenerateDvdFilesPath();
 			try
 			{
-				if (!Directory.Exists(@string))
+				if (!Directory.Exists(outputFolder))
 				{
-					Directory.CreateDirectory(@string);
+					Directory.CreateDirectory(outputFolder);
 				}
 			}
 			catch (Exception ex)
 			{
-				Log.Debug(NativeLoader.DecryptString(392) + @string + NativeLoader.DecryptString(452));
+				Log.Debug(NativeLoader.DecryptString(392) + outputFolder + NativeLoader.DecryptString(452));
 				Log.Debug(ex.Message);
-				@string = provider.GetString(Defs.PN.OUTPUT_FOLDER.ToString());
-				Log.Debug(NativeLoader.DecryptString(458) + @string);
+				outputFolder = provider.GetString(Defs.PN.OUTPUT_FOLDER.ToString());
+				Log.Debug(NativeLoader.DecryptString(458) + outputFolder);
 			}
 			exportWorker = new ExportWorker();
 			exportWorker.Complete += new EventHandler<RunWorkerCompletedEventArgs>(OnWorkerComplete);
 			// Must come after the worker is created, because CreateProgressForm passes the
 			// progress form to exportWorker.
 			FormProgress formProgress = CreateProgressForm();
-			exportWorker.OutputFolder = @string;
+			exportWorker.OutputFolder = outputFolder;
 			exportWorker.AfterCreationMode = provider.GetInt(Defs.PN.BURNER_INDEX.ToString());
 			exportWorker.HideProgressOnComplete = provider.GetBool(Defs.PN.CONVERSION_DONE.ToString());
 			exportWorker.PlaySoundOnFinish = provider.GetBool(Defs.PN.USE_PAL.ToString());
 			// Stored before the export starts so that OnWorkerComplete can delete these files.
 			sourceFiles = files;
-			exportWorker.StartCreation(files, n);
-			formProgress.ShowProgressForm(@string, false);
+			exportWorker.StartCreation(files, preset);
+			formProgress.ShowProgressForm(outputFolder, false);
 		}
 
 		private void OnWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
@@ -279,15 +279,15 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			{
 				return;
 			}
-			foreach (string current in sourceFiles)
+			foreach (string file in sourceFiles)
 			{
-				if (File.Exists(current))
+				if (File.Exists(file))
 				{
 					// A file that cannot be deleted is skipped, and the remaining files are still
 					// processed.
 					try
 					{
-						File.Delete(current);
+						File.Delete(file);
 					}
 					catch (Exception)
 					{
@@ -298,52 +298,52 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 		private string GenerateDvdFilesPath()
 		{
-			string text = provider.GetString(Defs.PN.OUTPUT_FOLDER.ToString());
+			string folder = provider.GetString(Defs.PN.OUTPUT_FOLDER.ToString());
 			// Drop a trailing backslash so GetDirectoryName returns the parent folder rather than
 			// the output folder itself.
-			if (text.EndsWith("\\"))
+			if (folder.EndsWith("\\"))
 			{
-				text = text.Substring(0, text.Length - 1);
+				folder = folder.Substring(0, folder.Length - 1);
 			}
-			string parent = Path.GetDirectoryName(text);
-			string text2 = currentDateTimeAsString();
+			string parent = Path.GetDirectoryName(folder);
+			string stamp = currentDateTimeAsString();
 			if (!string.IsNullOrEmpty(parent))
 			{
-				string lastPart = text.Substring(parent.Length);
+				string lastPart = folder.Substring(parent.Length);
 				Regex regex = new Regex(BuildDateTimePattern());
 				// When the last folder already looks like a time stamp, step up to its parent so
 				// repeated exports don't nest stamped folders inside each other.
 				if (regex.IsMatch(lastPart))
 				{
-					text = parent;
+					folder = parent;
 				}
 			}
-			if (!text.EndsWith(NativeLoader.DecryptString(536)))
+			if (!folder.EndsWith(NativeLoader.DecryptString(536)))
 			{
-				text = text + NativeLoader.DecryptString(542);
+				folder = folder + NativeLoader.DecryptString(542);
 			}
-			string text3 = text + NativeLoader.DecryptString(548) + text2 + NativeLoader.DecryptString(560);
-			if (!Directory.Exists(text3))
+			string dvdFolder = folder + NativeLoader.DecryptString(548) + stamp + NativeLoader.DecryptString(560);
+			if (!Directory.Exists(dvdFolder))
 			{
-				Directory.CreateDirectory(text3);
+				Directory.CreateDirectory(dvdFolder);
 			}
-			return text3;
+			return dvdFolder;
 		}
 
 		private string currentDateTimeAsString()
 		{
 			DateTime now = DateTime.Now;
-			string str = now.ToShortDateString();
-			string text = now.ToLongTimeString();
+			string date = now.ToShortDateString();
+			string time = now.ToLongTimeString();
 			// Characters that are not allowed in a folder name become '_'; a time of 10:05:07 AM
 			// becomes 10_05_07_AM.
-			char[] array = " /\\|*?:".ToCharArray();
-			foreach (char oldChar in array)
+			char[] invalidChars = " /\\|*?:".ToCharArray();
+			foreach (char oldChar in invalidChars)
 			{
-				str = str.Replace(oldChar, '_');
-				text = text.Replace(oldChar, '_');
+				date = date.Replace(oldChar, '_');
+				time = time.Replace(oldChar, '_');
 			}
-			return string.Format("{0}_{1}", str, text);
+			return string.Format("{0}_{1}", date, time);
 		}
 
 		private string BuildDateTimePattern()
