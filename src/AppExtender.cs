@@ -71,7 +71,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 				switch (action)
 				{
 				case Defs.ACT.SET_PRESETS:
-					presets = (obj1 as PresetCollection);
+					presets = obj1 as PresetCollection;
 					ModifyForm();
 					break;
 				case Defs.ACT.MAIN_FORM_LOADED:
@@ -129,10 +129,9 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			discSizeBar = new DiscSizeBar(false);
 			parentMainForm.Controls.Add(discSizeBar);
 			discSizeBar.Location = new Point(btnPaste.Left, btnPaste.Top - 25 - discSizeBar.Height);
-			DiscSizeBar n = discSizeBar;
-			n.Width = n.Width + 10;
+			discSizeBar.Width += 10;
 			discSizeBar.Anchor = AnchorStyles.Bottom;
-			lblOccupiedSpace = new System.Windows.Forms.Label();
+			lblOccupiedSpace = new Label();
 			lblOccupiedSpace.Text = CommonData.OccupiedSpace;
 			// The later labels are placed relative to this label, so it must exist and be
 			// positioned before them.
@@ -140,16 +139,16 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			lblOccupiedSpace.Anchor = AnchorStyles.Bottom;
 			lblOccupiedSpace.AutoSize = true;
 			parentMainForm.Controls.Add(lblOccupiedSpace);
-			lblSize = new System.Windows.Forms.Label();
+			lblSize = new Label();
 			UpdateSizeLabel(0f);
 			lblSize.Anchor = AnchorStyles.Bottom;
 			parentMainForm.Controls.Add(lblSize);
-			lblDvd = new System.Windows.Forms.Label();
+			lblDvd = new Label();
 			lblDvd.Text = CommonData.Dvd;
 			lblDvd.Location = new Point(lblOccupiedSpace.Left + lblOccupiedSpace.Width + 235, lblOccupiedSpace.Top);
 			lblDvd.Anchor = AnchorStyles.Bottom;
 			parentMainForm.Controls.Add(lblDvd);
-			lblDvdDl = new System.Windows.Forms.Label();
+			lblDvdDl = new Label();
 			lblDvdDl.Text = CommonData.DvdDl;
 			lblDvdDl.Location = new Point(lblDvd.Left + lblDvd.Width + 235, lblOccupiedSpace.Top);
 			lblDvdDl.Anchor = AnchorStyles.Bottom;
@@ -161,9 +160,9 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 		private void WireEventsToFormControls()
 		{
 			// Controls are looked up by name, and a name that is not found gives null.
-			btnExportSettings = (parentMainForm.Controls["btnExportSettings"] as Button);
-			dl2View = (parentMainForm.Controls["dl2View"] as Dl2View);
-			lblPreset = (parentMainForm.Controls["lblPreset"] as System.Windows.Forms.Label);
+			btnExportSettings = parentMainForm.Controls["btnExportSettings"] as Button;
+			dl2View = parentMainForm.Controls["dl2View"] as Dl2View;
+			lblPreset = parentMainForm.Controls["lblPreset"] as Label;
 		}
 
 		private void MoveControls()
@@ -172,10 +171,8 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			// later calls (SET_PRESETS and MAIN_FORM_LOADED both call it) leave them in place.
 			if (controls != null)
 			{
-				Dl2View view = dl2View;
-				view.Height -= 65;
-				System.Windows.Forms.Label obj = lblPreset;
-				obj.Top -= 65;
+				dl2View.Height -= 65;
+				lblPreset.Top -= 65;
 				controls = null;
 			}
 		}
@@ -258,7 +255,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 				Log.Debug(NativeLoader.DecryptString(458) + outputFolder);
 			}
 			exportWorker = new ExportWorker();
-			exportWorker.Complete += new EventHandler<RunWorkerCompletedEventArgs>(OnWorkerComplete);
+			exportWorker.Complete += OnWorkerComplete;
 			// Must come after the worker is created, because CreateProgressForm passes the
 			// progress form to exportWorker.
 			FormProgress formProgress = CreateProgressForm();
