@@ -28,13 +28,13 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
         private IList<string> files;
 
-        private object preset;
+        private Preset preset;
 
         private Boolean succeeded;
 
-        private object resultMessage;
+        private String resultMessage;
 
-        private object uiCulture;
+        private CultureInfo uiCulture;
 
         #endregion
         //--------------------------------
@@ -44,7 +44,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
         public ExportWorker()
         {
             InitializeWorker(this);
-            base.Complete += new EventHandler<RunWorkerCompletedEventArgs>(OnWorkerComplete);
+            base.Complete += OnWorkerComplete;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,7 +57,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
             // resultMessage.
             ShowResult(
                 succeeded,
-                (string)resultMessage
+                resultMessage
             );
         }
 
@@ -130,7 +130,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
             // The culture captured in StartCreation is applied here so that text produced on the
             // worker thread follows the caller's UI language.
-            Thread.CurrentThread.CurrentUICulture = (CultureInfo)uiCulture;
+            Thread.CurrentThread.CurrentUICulture = uiCulture;
 
             worker = sender as ExportWorker;
 
